@@ -24,6 +24,8 @@ namespace PluginUpdaterService.Workers.Plugin
         {
             try
             {
+                DeleteBitComponents();
+                DeleteVeldatixComponents();
             }
             catch (DirectoryNotFoundException)
             {
