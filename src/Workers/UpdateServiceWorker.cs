@@ -38,9 +38,10 @@ namespace PluginUpdaterService.Workers
                         version);
                 }
             }
-            catch (UnauthorizedAccessException)
+            catch (UnauthorizedAccessException e)
             {
                 UpdaterProcessHelper.KillAndDeleteUpdaterProcess();
+                Log.Error(e, e.Message);
             }
             catch (Exception e)
             {

@@ -87,8 +87,11 @@ namespace PluginUpdaterService.Workers.Plugin
                     {
                         Directory.Move(PluginPathHelper.PluginLoadedFolder, PluginPathHelper.PluginFolder);
                     }
-                    catch (IOException)
+                    catch (IOException ex)
                     {
+                        Log.Information("When moving loaded plugin {PluginLoadedFolder} an error occurred: {ErrorMessage}",
+                            PluginPathHelper.PluginLoadedFolder,
+                            ex.Message);
                         return;
                     }
 
