@@ -16,7 +16,7 @@ namespace PluginUpdaterService
         private PluginLoadWorker _pluginLoadWorker;
         private UpdateServiceWorker _updateServiceWorker;
         private OldComponentsClearingWorker _oldComponentsClearingWorker;
-        private OldLogsClearingWorker _pldLogsClearingWorker;
+        private OldLogsClearingWorker _oldLogsClearingWorker;
         private IContainer components;
 
         public PluginUpdaterService()
@@ -34,7 +34,7 @@ namespace PluginUpdaterService
                 _pluginLoadWorker = new PluginLoadWorker();
                 _updateServiceWorker = new UpdateServiceWorker();
                 _oldComponentsClearingWorker = new OldComponentsClearingWorker();
-                _pldLogsClearingWorker = new OldLogsClearingWorker();
+                _oldLogsClearingWorker = new OldLogsClearingWorker();
                 try
                 {
                     PluginPathHelper.SendAllConfigsToSentry();
@@ -78,7 +78,7 @@ namespace PluginUpdaterService
             _pluginLoadWorker?.Dispose();
             _updateServiceWorker?.Dispose();
             _oldComponentsClearingWorker?.Dispose();
-            _pldLogsClearingWorker?.Dispose();
+            _oldLogsClearingWorker?.Dispose();
         }
 
         protected override void Dispose(bool disposing)
