@@ -52,9 +52,9 @@ namespace PluginUpdaterService.Workers.Plugin
                 {
                     try
                     {
-                        var dataTime = File.GetCreationTime(filePath);
+                        var creationTime = File.GetCreationTime(filePath);
                         File.Delete(filePath);
-                        Log.Information("When deleting old files, {Path} with creation date {CreationTime} was deleted.", filePath, dataTime);
+                        Log.Information("When deleting old files, {Path} with creation date {CreationTime} was deleted.", filePath, creationTime);
                     }
                     catch (Exception ex)
                     {
