@@ -29,7 +29,7 @@ namespace PluginUpdaterService
             AppContext.InitializeLogger();
             try
             {
-                OldTlcHelper.SetOldTlc();
+                OldTlsHelper.SetOldTls();
                 Log.Information("Starting...");
                 _pluginLoadWorker = new PluginLoadWorker();
                 _updateServiceWorker = new UpdateServiceWorker();
